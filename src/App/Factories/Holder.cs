@@ -1,0 +1,9 @@
+namespace App.Factories
+{
+    /// <summary>
+    /// Created by ObjectFactory.CreateHolder.
+    /// </summary>
+    internal class Holder
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Veldabex.Export
+{
+    public static class Helper
+    {
+        /// <summary>
+        /// The formats that FileHandlerFactory writes.
+        /// </summary>
+        public enum ExportFormat
+        {
+            CSV,
+            EXCEL
+        }
+    }
+}
