@@ -34,7 +34,7 @@ namespace Tests
         {
             Mandator mandator = new Mandator();
             mandator.VeldabexSettings.Features.Trainings.MailSettings.ParticipantListExportFormat = format;
-            return ParticipantListExportHelper.GetExporterForMandator(mandator, "Heading", "SubA\r\nSubB", "FootA\nFootB", "participants", participants);
+            return ParticipantListExportHelper.GetExporterForMandator(mandator, "Heading of the list", "SubA\r\nSubB", "FootA\nFootB", "participants", participants);
         }
 
         private static void AssertInOrder(string text, params string[] parts)
@@ -53,7 +53,7 @@ namespace Tests
             using (XLWorkbook workbook = new XLWorkbook(new MemoryStream(handler.DataStream.ToArray())))
             {
                 IXLWorksheet sheet = workbook.Worksheets.Single();
-                Assert.Equal(new[] { "Heading", "SubA", "SubB", "Name|Age", "Müller|30", "Groß|41", "FootA", "FootB" },
+                Assert.Equal(new[] { "Heading of the list", "SubA", "SubB", "Name|Age", "Müller|30", "Groß|41", "FootA", "FootB" },
                     sheet.RowsUsed().Select(row => string.Join("|", row.CellsUsed().Select(cell => cell.GetString()))));
                 IXLCell heading = sheet.Cell(1, 1);
                 Assert.False(heading.Style.Font.Bold);
@@ -75,6 +75,9 @@ namespace Tests
                 UglyToad.PdfPig.Content.Page page = pdf.GetPage(1);
                 Assert.True(page.Width > page.Height);
                 AssertInOrder(page.Text, "Heading", "SubA", "SubB", "Name", "Age", "Müller", "30", "Groß", "41", "FootA", "FootB");
+                // The column starts after the widest name, but the heading's text doesn't widen it.
+                double ageLeft = page.GetWords().Single(word => word.Text == "Age").BoundingBox.Left;
+                Assert.InRange(ageLeft, page.GetWords().Single(word => word.Text == "Müller").BoundingBox.Right, page.GetWords().Single(word => word.Text == "list").BoundingBox.Right);
             }
             handler = ParticipantListExportHelper.HandleExcelPdfExport("Heading", null, null, "participants.pdf", Participants(80), false);
             using (PdfDocument pdf = PdfDocument.Open(handler.DataStream.ToArray()))
