@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -20,7 +19,7 @@ namespace Veldabex.Export
         private const double Margin = 40;
         private const double ColumnGap = 10;
         // A TrueType font prints umlauts and 'ß', which the standard PDF fonts refuse.
-        private static readonly string FontFile = ConfigurationManager.AppSettings["PdfFontFile"] ?? "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+        private const string FontFile = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
 
         public ExcelPdfFileHandler(MemoryStream stream) : base(stream)
         {
