@@ -36,8 +36,7 @@ namespace Veldabex.Reporter
         static void Main(string[] args)
         {
 			// Logged only to identify the running build in the log.
-			string v = System.Reflection.Assembly.GetCallingAssembly().GetName().Version.ToString();
-			log.InfoFormat("Reporter version {0} started.", v);
+			log.InfoFormat("Reporter version {0} started.", System.Reflection.Assembly.GetCallingAssembly().GetName().Version.ToString());
 			log.InfoFormat("Database ({0}) has version {1}", System.Configuration.ConfigurationManager.ConnectionStrings["DefaultDB"]?.Name, BizObjects.CheckDatabase.DBVersion);
             string commandLine = null;
             foreach (string arg in args)
@@ -91,15 +90,15 @@ namespace Veldabex.Reporter
                 }
                 // Every character after the dash must be a known switch, so "-cc" is accepted and
                 // "-cx" fails on 'x'.
-                foreach (char switcharg1 in switcharg)
+                foreach (char switchChar in switcharg)
                 {
-                    switch (switcharg1)
+                    switch (switchChar)
                     {
                     case 'c':
                         isCSV = true;
                         break;
                     default:
-						log.InfoFormat("unknown switch '{0}'", switcharg1); 
+						log.InfoFormat("unknown switch '{0}'", switchChar); 
 						Help();
                         Environment.ExitCode = 1;
                         return;
@@ -204,14 +203,14 @@ namespace Veldabex.Reporter
 			log.InfoFormat("Loading report '{0}'.", report);
             // The first lookup resolves the codekey within the mandator; the row is then reloaded
             // by its id.
-            DataRow eport = BOReports.SelectReport(report, mandatorId);
-            if (eport == null)
+            DataRow reportRow = BOReports.SelectReport(report, mandatorId);
+            if (reportRow == null)
             {
                 log.InfoFormat("Report with codekey '{0}' for mandator '{1}' not found.", report, mandator);
                 Environment.ExitCode = 2;
                 return;
             }
-            eport = BOReports.SelectReport(new Guid(eport["id"].ToString()));
+            reportRow = BOReports.SelectReport(new Guid(reportRow["id"].ToString()));
             #endregion
             #region Run report
             DataSet res = null;
@@ -225,8 +224,8 @@ namespace Veldabex.Reporter
 				log.InfoFormat("Executing report '{0}' with parameter set: {1}.", report, paramSetName);
                 // Parameter sets are applied by report id to the report's own parameter list
                 // before executing.
-                Guid id = (Guid)eport["id"];
-                IList<ReportParameter> parameters = ReportParameter.GetParameters(eport);
+                Guid id = (Guid)reportRow["id"];
+                IList<ReportParameter> parameters = ReportParameter.GetParameters(reportRow);
                 BOReports.ApplyParameterSet(BOReports.GetParameterSetId(id, mandatorId, paramSetName), parameters);
                 res = BOReports.ExecuteReport(mandatorId, appUser, id, parameters);
             }
@@ -244,11 +243,11 @@ namespace Veldabex.Reporter
 				IDataWriter writer;
                 if (isCSV)
                 {
-                    writer = new CsvWriter(eport, csvEncoding);
+                    writer = new CsvWriter(reportRow, csvEncoding);
                 }
                 else
                 {
-                    writer = new ExcelWriter(eport);
+                    writer = new ExcelWriter(reportRow);
                 }
 
                 writer.WriteDataTables(res);
