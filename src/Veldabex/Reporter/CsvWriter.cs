@@ -42,12 +42,12 @@ namespace Veldabex.Reporter
 		{
             // If WriteDataTables was never given a non-empty set, _data is still null when passed
             // here.
-            IFileHandler outputStream = FileHandlerFactory.GetObject(Helper.ExportFormat.CSV, _data, _resultFormat, _multiPages, _encoding);
+            IFileHandler fileHandler = FileHandlerFactory.GetObject(Helper.ExportFormat.CSV, _data, _resultFormat, _multiPages, _encoding);
 
 			// Save file to disk
 			using (System.IO.Stream fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Create))
 			{
-				outputStream.DataStream.WriteTo(fileStream);
+				fileHandler.DataStream.WriteTo(fileStream);
 				fileStream.Flush();
 				fileStream.Close();
 			}

@@ -40,12 +40,12 @@ namespace Veldabex.Reporter
         #region IDataWriter implementation
         public void Save(string filename)
         {
-            IFileHandler outputStream = FileHandlerFactory.GetObject(Helper.ExportFormat.EXCEL, _data, _resultFormat, _multiPages);
+            IFileHandler fileHandler = FileHandlerFactory.GetObject(Helper.ExportFormat.EXCEL, _data, _resultFormat, _multiPages);
             // Save file to disk		
             using (System.IO.Stream fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Create))
             {
                 // FileMode.Create overwrites an existing output file.
-                outputStream.DataStream.WriteTo(fileStream);
+                fileHandler.DataStream.WriteTo(fileStream);
                 fileStream.Flush();
                 fileStream.Close();
             }
