@@ -116,9 +116,9 @@ namespace Export.ParticipantList
 
                 foreach (string footerTxt in SplitAndTrimLines(footer))
                 {
-                    var foooter = footerTable.NewRow();
-                    foooter["text"] = footerTxt;
-                    footerTable.Rows.Add(foooter);
+                    var footerRow = footerTable.NewRow();
+                    footerRow["text"] = footerTxt;
+                    footerTable.Rows.Add(footerRow);
                 }
                 exportData.Tables.Add(footerTable);
             }
