@@ -11,8 +11,7 @@ namespace App.Factories
         /// </summary>
         private static Holder CreateHolder()
         {
-            Holder holder = new Holder();
-            return holder;
+            return new Holder();
         }
     }
 }
